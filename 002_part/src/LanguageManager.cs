@@ -191,7 +191,7 @@ public class LanguageManager : MonoBehaviour
 			if (parts[j].Contains(stringChar))
 			{
 				char[] hindiChars = parts[j].ToCharArray();
-				for (int i = 0; i < hindiChars.Length - 1; i++)
+				for (int i = 1; i < hindiChars.Length; i++)
 				{
 					if (hindiChars[i] == extraChar)
 					{
