@@ -38,6 +38,13 @@ public class GameTests
         return port;
     }
 
+    private static void StartServer()
+    {
+        int port = FreePort();
+        GameServer.Start(port);
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+    }
+
     private static void StepUntil(Func<bool> done, float seconds = 10)
     {
         DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -48,6 +55,19 @@ public class GameTests
         }
         while (!done() && DateTime.Now < end);
         Assert.True(done());
+    }
+
+    private static TextAsset[] BundledLanguages()
+    {
+        return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Languages"))
+            .Select(file => new TextAsset { name = Path.GetFileNameWithoutExtension(file), bytes = File.ReadAllBytes(file) }).ToArray();
+    }
+
+    private static LanguageManager StartLanguages()
+    {
+        LanguageManager languages = new GameObject().AddComponent<LanguageManager>();
+        languages.langFiles = BundledLanguages();
+        return languages;
     }
 
     private static Transform Parent(int children)
@@ -114,5 +134,90 @@ public class GameTests
     {
         Assert.Equal("िक", LanguageManager.HindiFixer("कि"));
         Assert.Equal("िकताब और िदन िक", LanguageManager.HindiFixer("किताब और दिन िक"));
+    }
+
+    [Fact]
+    public void AnalytiksReportsTheStart()
+    {
+        StartServer();
+        new GameObject().AddComponent<Analytiks>();
+        StepUntil(() => GameServer.posts.Count >= 3);
+        string[] posts = GameServer.posts.ToArray();
+        Assert.Contains(posts, post => post.StartsWith("POST www.api.example/capi/playsessions.php apikey=YOUR_API_KEY&deviceid="
+            + SystemInfo.deviceUniqueIdentifier + "&event=Start Game&gamename=ColorSudoku&date=") && post.EndsWith("&session=1"));
+        Assert.Contains(posts, post => post.StartsWith("POST www.stats.example/server/stats.php timezone=") && post.EndsWith("&Event=Start Game&Session=0"));
+        Assert.Contains(posts, post => post.StartsWith("POST www.stats.example/server/statsmobile.php strTrackingID=")
+            && post.EndsWith("&strPlatform=LinuxPlayer&strScreen=1024x768&strSession=1"));
+        Assert.True(Directory.Exists(Path.Combine(gamePath, "Logs")));
+    }
+
+    [Fact]
+    public void LanguageManagerLoadsAndUpdatesLanguages()
+    {
+        StartServer();
+        GUISettingss.defaultLanguage = 1;
+        LanguageManager languages = StartLanguages();
+        StepUntil(() => LanguageManager.allDone && LanguageManager.GetText("Show Hint") == "Afficher l'indice");
+        Assert.Equal(12, Directory.GetFiles(Path.Combine(gamePath, "Languages")).Length);
+        Assert.Equal(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "content/games.example/ColorSudoku/Languages/French.txt")),
+            File.ReadAllBytes(Path.Combine(gamePath, "Languages/French.txt")));
+        Assert.Equal("Facile", LanguageManager.GetText("Easy"));
+        Assert.Equal("No such key", LanguageManager.GetText("No such key"));
+
+        languages.StartCoroutine(LanguageManager.LoadLanguage(10));
+        StepUntil(() => LanguageManager.loadedLang == 10);
+        Assert.Equal("\uFE89\uFEAA\uFE98\uFE92\uFEE3", LanguageManager.GetText("Beginner"));
+    }
+
+    [Fact]
+    public void SongPlayerDownloadsSavesAndPlaysASong()
+    {
+        StartServer();
+        GUISettingss.volumeBG = 0.8f;
+        GameObject camera = new GameObject();
+        AudioSource source = camera.AddComponent<AudioSource>();
+        camera.AddComponent<SongPlayer>();
+        StepUntil(() => source.isPlaying);
+        byte[] served = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "content/media.example/audio", source.clip.name));
+        Assert.Equal(served, source.clip.bytes);
+        Assert.Equal(served.Select(b => (byte)~b), File.ReadAllBytes(Path.Combine(gamePath, "Songs", source.clip.name)));
+        Assert.Equal(0.4f, source.volume, 3);
+    }
+
+    [Fact]
+    public void SongPlayerPlaysACachedSongOffline()
+    {
+        string songs = Directory.CreateDirectory(Path.Combine(gamePath, "Songs")).FullName;
+        File.WriteAllText(Path.Combine(songs, "songs.txt"), "Morning Light,quabeTix Games,180\nBlue Cells,quabeTix Games,150");
+        File.WriteAllBytes(Path.Combine(songs, "MorningLight.ogg"), new byte[] { 254, 253, 252 });
+        File.WriteAllBytes(Path.Combine(songs, "BlueCells.ogg"), new byte[] { 254, 253, 252 });
+        GameObject camera = new GameObject();
+        AudioSource source = camera.AddComponent<AudioSource>();
+        camera.AddComponent<SongPlayer>();
+        StepUntil(() => source.isPlaying);
+        Assert.Equal(new byte[] { 1, 2, 3 }, source.clip.bytes);
+    }
+
+    [Fact]
+    public void SettingsScreenTakesClicks()
+    {
+        GUISettingss.startNewGame = false;
+        LanguageManager languages = StartLanguages();
+        GUISettingss settings = languages.gameObject.AddComponent<GUISettingss>();
+        settings.skinFlags = new GUISkin[12];
+        StepUntil(() => LanguageManager.allDone);
+        float volume = (702 - 552) / 200f;
+        foreach ((float x, float y) in new[] { (350f, 440f), (242f, 738f), (702f, 364f), (600f, 434f) })
+        {
+            GUI.Click(x, y);
+            Player.Step();
+        }
+        Player.Step();
+        Assert.Equal(3, GUISettingss.selectionLevel);
+        Assert.True(GUISettingss.startNewGame);
+        Assert.Equal("Facile", LanguageManager.GetText("Easy"));
+        Assert.Contains("Label (272, 194, 200x40) Difficulté du jeu", GUI.controls);
+        Assert.Equal(volume, GUISettingss.volumeBG);
+        Assert.True(GUISettingss.showHint);
     }
 }

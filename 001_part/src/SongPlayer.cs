@@ -125,10 +125,6 @@ public class SongPlayer : MonoBehaviour
         {
             this.offline = true;
         }
-        else
-        {
-            this.offline = false;
-        }
         this.StartCoroutine(this.GetNewSong());
         while (this.status == string.Empty)
         {

@@ -12,7 +12,7 @@ public class GUISettingss : MonoBehaviour
 	private string[] GameLevel;
 	public float maxwidth;
 	public float maxheight;
-	public static string langsVersions;
+	public static string langsVersions = "English\nFrench\nGerman\nItalian\nPortuguese\nSpanish\nRussian\nJapanese\nChinese\nKorean\nArabic\nHindi";
 	public static bool lite;
 	public static bool netbook;
 	private int offy = (-50);
