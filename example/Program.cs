@@ -31,8 +31,7 @@ public static class Example
 
         GameObject game = new GameObject();
         game.AddComponent<Analytiks>();
-        game.AddComponent<LanguageManager>().langFiles = Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Languages"))
-            .Select(file => new TextAsset { name = Path.GetFileNameWithoutExtension(file), bytes = File.ReadAllBytes(file) }).ToArray();
+        game.AddComponent<LanguageManager>().langFiles = BundledLanguages();
 
         Queue<string> clicks = new Queue<string>(args);
         float nextClick = 0;
@@ -71,7 +70,15 @@ public static class Example
         return point;
     }
 
-    private static Transform Parent(int children)
+    // The TextAssets of Languages/*.txt, as Unity hands them to LanguageManager.langFiles.
+    public static TextAsset[] BundledLanguages()
+    {
+        return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Languages"))
+            .Select(file => new TextAsset { name = Path.GetFileNameWithoutExtension(file), bytes = File.ReadAllBytes(file) }).ToArray();
+    }
+
+    // A parent with children that each hold a kinematic Rigidbody, as the splash scene's cubes and games.
+    public static Transform Parent(int children)
     {
         Transform parent = new GameObject().transform;
         for (int i = 0; i < children; i++)

@@ -11,8 +11,8 @@ using Xunit;
 // The scripts keep static state: one test at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test hosts the scripts as the game does (GameObject, AddComponent, the player loop) in a fresh HOME,
-// with the proxy pointed at a port where nothing listens unless the test starts the game server stand-in.
+// Each test hosts the scripts as the game does (GameObject, AddComponent, the player loop, the example's scene
+// parts) in a fresh HOME, the proxy pointed at a port where nothing listens unless the test starts the game server.
 public class GameTests
 {
     private readonly string gamePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Library/Application Support/quabeTix Games/ColorSudoku");
@@ -57,29 +57,11 @@ public class GameTests
         Assert.True(done());
     }
 
-    private static TextAsset[] BundledLanguages()
-    {
-        return Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Languages"))
-            .Select(file => new TextAsset { name = Path.GetFileNameWithoutExtension(file), bytes = File.ReadAllBytes(file) }).ToArray();
-    }
-
     private static LanguageManager StartLanguages()
     {
         LanguageManager languages = new GameObject().AddComponent<LanguageManager>();
-        languages.langFiles = BundledLanguages();
+        languages.langFiles = Example.BundledLanguages();
         return languages;
-    }
-
-    private static Transform Parent(int children)
-    {
-        Transform parent = new GameObject().transform;
-        for (int i = 0; i < children; i++)
-        {
-            GameObject child = new GameObject();
-            child.AddComponent<Rigidbody>().isKinematic = true;
-            child.transform.SetParent(parent);
-        }
-        return parent;
     }
 
     [Fact]
@@ -105,8 +87,8 @@ public class GameTests
         flight._target = new GameObject().transform;
         flight.quabetixLogo = new GameObject().transform;
         flight.gameLogo = new GameObject().transform;
-        flight.cubes = Parent(2);
-        flight.games = Parent(2);
+        flight.cubes = Example.Parent(2);
+        flight.games = Example.Parent(2);
         Rigidbody[] bodies = flight.cubes.Cast<Transform>().Concat(flight.games.Cast<Transform>()).Select(t => t.GetComponent<Rigidbody>()).ToArray();
         Vector3 glide = new Vector3(0, 0.48f, -1.5f);
 
