@@ -15,11 +15,12 @@ using Xunit;
 // parts) in a fresh HOME, the proxy pointed at a port where nothing listens unless the test starts the game server.
 public class GameTests
 {
-    private readonly string gamePath = Path.Combine(Directory.CreateTempSubdirectory().FullName, "Library/Application Support/quabeTix Games/ColorSudoku");
+    private readonly string home = Directory.CreateTempSubdirectory().FullName;
+    private string gamePath { get { return Path.Combine(home, "Library/Application Support/quabeTix Games/ColorSudoku"); } }
 
     public GameTests()
     {
-        Environment.SetEnvironmentVariable("HOME", gamePath.Substring(0, gamePath.IndexOf("/Library")));
+        Environment.SetEnvironmentVariable("HOME", home);
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort());
         Player.Reset();
         Screen.width = 1024;

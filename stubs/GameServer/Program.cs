@@ -19,13 +19,12 @@ public static class GameServer
         System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
     }
 
-    public static HttpListener Start(int port)
+    public static void Start(int port)
     {
         HttpListener listener = new HttpListener();
         listener.Prefixes.Add("http://+:" + port + "/");
         listener.Start();
         new System.Threading.Thread(() => Serve(listener, Path.Combine(AppContext.BaseDirectory, "content"))) { IsBackground = true }.Start();
-        return listener;
     }
 
     private static void Serve(HttpListener listener, string content)
@@ -45,8 +44,9 @@ public static class GameServer
             else
             {
                 string file = Path.Combine(content, request.Url.Host, request.Url.LocalPath.TrimStart('/'));
-                answer = File.Exists(file) ? File.ReadAllBytes(file) : new byte[0];
-                context.Response.StatusCode = File.Exists(file) ? 200 : 404;
+                bool found = File.Exists(file);
+                answer = found ? File.ReadAllBytes(file) : new byte[0];
+                context.Response.StatusCode = found ? 200 : 404;
                 Console.WriteLine("GET " + place + " " + context.Response.StatusCode);
             }
             context.Response.OutputStream.Write(answer);
