@@ -5,6 +5,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -23,6 +24,8 @@ public class GameTests
         Environment.SetEnvironmentVariable("HOME", home);
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + FreePort());
         Player.Reset();
+        Time.timeScale = 1;
+        Application.platform = RuntimePlatform.LinuxPlayer;
         Screen.width = 1024;
         Screen.height = 768;
         Application.loadedLevelName = "Settings";
@@ -56,6 +59,27 @@ public class GameTests
         }
         while (!done() && DateTime.Now < end);
         Assert.True(done());
+    }
+
+    // Once the first song is loaded, waits and songs are cut short, so that later songs come within a test.
+    private static AudioSource StartMusic()
+    {
+        GameObject camera = new GameObject();
+        AudioSource source = camera.AddComponent<AudioSource>();
+        camera.AddComponent<SongPlayer>();
+        StepUntil(() => source.clip != null);
+        Time.timeScale = 0.001f;
+        StepUntil(() => source.isPlaying);
+        return source;
+    }
+
+    private static void PlayNext(AudioSource source, int songs)
+    {
+        for (int i = 0; i < songs; i++)
+        {
+            source.isPlaying = false;
+            StepUntil(() => source.isPlaying);
+        }
     }
 
     private static LanguageManager StartLanguages()
@@ -110,6 +134,10 @@ public class GameTests
     public void ShellReturnsWhatTheProgramWrote()
     {
         Assert.Equal("hello\n", Shell.shell("echo", "hello"));
+        // More on standard error than its pipe holds.
+        Task<string> noisy = Task.Run(() => Shell.shell("sh", "-c \"head -c 100000 /dev/zero >&2; echo done\""));
+        Assert.True(noisy.Wait(10000));
+        Assert.Equal("done\n", noisy.Result);
     }
 
     [Fact]
@@ -153,32 +181,44 @@ public class GameTests
     }
 
     [Fact]
+    public void ScriptsKeepTheirFilesInTheDataFolderOnAnotherPlatform()
+    {
+        StartServer();
+        Application.platform = RuntimePlatform.WindowsEditor;
+        Application.persistentDataPath = home;
+        new GameObject().AddComponent<SongPlayer>();
+        new GameObject().AddComponent<Analytiks>();
+        StartLanguages();
+        StepUntil(() => LanguageManager.allDone && File.Exists(Path.Combine(home, "Songs/songs.txt")));
+        Assert.Equal(12, Directory.GetFiles(Path.Combine(home, "Languages")).Length);
+        Assert.True(Directory.Exists(Path.Combine(home, "Logs")));
+    }
+
+    [Fact]
     public void SongPlayerDownloadsSavesAndPlaysASong()
     {
         StartServer();
         GUISettingss.volumeBG = 0.8f;
-        GameObject camera = new GameObject();
-        AudioSource source = camera.AddComponent<AudioSource>();
-        camera.AddComponent<SongPlayer>();
-        StepUntil(() => source.isPlaying);
+        AudioSource source = StartMusic();
         byte[] served = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "content/media.example/audio", source.clip.name));
         Assert.Equal(served, source.clip.bytes);
         Assert.Equal(served.Select(b => (byte)~b), File.ReadAllBytes(Path.Combine(gamePath, "Songs", source.clip.name)));
         Assert.Equal(0.4f, source.volume, 3);
+        // Songs go on playing, passing over the song whose name isn't a file name and the empty line after the last newline.
+        PlayNext(source, 3);
     }
 
     [Fact]
     public void SongPlayerPlaysACachedSongOffline()
     {
         string songs = Directory.CreateDirectory(Path.Combine(gamePath, "Songs")).FullName;
-        File.WriteAllText(Path.Combine(songs, "songs.txt"), "Morning Light,quabeTix Games,180\nBlue Cells,quabeTix Games,150");
+        File.WriteAllText(Path.Combine(songs, "songs.txt"), "Morning Light,quabeTix Games,180\nBlue Cells,quabeTix Games,150\nRed Rows,quabeTix Games,120");
         File.WriteAllBytes(Path.Combine(songs, "MorningLight.ogg"), new byte[] { 254, 253, 252 });
         File.WriteAllBytes(Path.Combine(songs, "BlueCells.ogg"), new byte[] { 254, 253, 252 });
-        GameObject camera = new GameObject();
-        AudioSource source = camera.AddComponent<AudioSource>();
-        camera.AddComponent<SongPlayer>();
-        StepUntil(() => source.isPlaying);
+        AudioSource source = StartMusic();
         Assert.Equal(new byte[] { 1, 2, 3 }, source.clip.bytes);
+        // Red Rows isn't cached: once both cached songs have played, they play again.
+        PlayNext(source, 2);
     }
 
     [Fact]

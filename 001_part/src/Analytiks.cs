@@ -28,6 +28,7 @@ public class Analytiks : MonoBehaviour
     public void Start()
     {
         separator = "/";
+        logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(Application.persistentDataPath, "/Logs");
 
         if (Application.platform == RuntimePlatform.OSXEditor)
         {
@@ -80,6 +81,7 @@ public class Analytiks : MonoBehaviour
                         "/Logs");
            if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
         }
+        if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
                 
         runs = PlayerPrefs.GetInt("Runs", 0);
         StartCoroutine(LogEvent("Start Game"));

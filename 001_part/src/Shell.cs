@@ -23,6 +23,7 @@ public class Shell : MonoBehaviour
     public static string shell(string filename, string arguments)
     {
         Process p = Shell.shellp(filename, arguments);
+        p.BeginErrorReadLine();
         string spitback = p.StandardOutput.ReadToEnd();
         p.WaitForExit();
         return spitback;

@@ -51,6 +51,7 @@ public class SongPlayer : MonoBehaviour
             this.ext = ".mp3";
             this.audioURL = "http://media.example/audio/ccolorsudokuurl.txt";
         }
+        this.songspath = Application.persistentDataPath + "/Songs";
         if (Application.platform == RuntimePlatform.OSXEditor)
         {
             this.songspath = (Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/") + this.gameName + "/Songs";
@@ -101,6 +102,10 @@ public class SongPlayer : MonoBehaviour
             {
                 Directory.CreateDirectory(this.songspath);
             }
+        }
+        if (!Directory.Exists(this.songspath))
+        {
+            Directory.CreateDirectory(this.songspath);
         }
         this.StartCoroutine(this.PlaySongs());
     }
@@ -226,6 +231,14 @@ public class SongPlayer : MonoBehaviour
         {
             while ((this.played(song)) || (this.offline && !File.Exists((this.songspath + this.separator) + this.songfilename)))
             {
+                if (!this.played(song))
+                {
+                    this.playedSongs.Add(song);
+                }
+                if (soundsplit.Length == this.playedSongs.length)
+                {
+                    this.playedSongs.Clear();
+                }
                 song = soundsplit[UnityEngine.Random.Range(0, soundsplit.Length)];
                 songsplit = song.Split(new char[] { ',' });
                 songname = songsplit[0].Replace(" ", string.Empty);
@@ -252,11 +265,15 @@ public class SongPlayer : MonoBehaviour
         this.song = songsplit[0];
         if (songsplit.Length < 3)
         {
+            yield return null;
+            this.StartCoroutine(this.GetNewSong());
             yield break;
         }
         this.tduration = UnityBuiltins.parseInt(songsplit[2]);
         if (!this.IsPlainFileName(this.songfilename))
         {
+            yield return null;
+            this.StartCoroutine(this.GetNewSong());
             yield break;
         }
         if (!File.Exists((this.songspath + this.separator) + this.songfilename))

@@ -23,6 +23,7 @@ public class LanguageManager : MonoBehaviour
 		getDone = false;
 		allDone = false;
 		separator = "/";
+		langspath = Application.persistentDataPath + "/Languages";
 		if (Application.platform == RuntimePlatform.OSXEditor)
 		{
 			langspath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/" + gameName + "/Languages";
@@ -56,6 +57,7 @@ public class LanguageManager : MonoBehaviour
 			langspath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/" + gameName + "/Languages";
 			if (!Directory.Exists(langspath)) {Directory.CreateDirectory(langspath);}
 		}
+		if (!Directory.Exists(langspath)) {Directory.CreateDirectory(langspath);}
 		StartCoroutine(StartSequence());
 	}
 
