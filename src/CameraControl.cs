@@ -6,7 +6,7 @@ public class CameraControl : MonoBehaviour
 {
     public void Start() {
         float sizescreen = 4.8f*Screen.height/Screen.width;
-        if (!(sizescreen >= 6)) { sizescreen = 6; }
+        if (sizescreen < 6) { sizescreen = 6; }
         GetComponent<Camera>().orthographicSize = sizescreen;
     }
 }

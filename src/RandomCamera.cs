@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using System.Collections;
-using Boo.Lang.Runtime;
-using UnityScript.Lang;
 
 [Serializable]
 public class RandomCamera : MonoBehaviour
@@ -15,9 +13,9 @@ public class RandomCamera : MonoBehaviour
 
     public Transform gameLogo;
 
-    private float time1 = 2f;
+    private float wanderTime = 2f;
 
-    private float time2 = 4f;
+    private float flightTime = 4f;
 
     private Transform[] markers = new Transform[4];
 
@@ -62,7 +60,7 @@ public class RandomCamera : MonoBehaviour
 
     public virtual void Update()
     {
-        if (!(Time.time >= time2))
+        if (Time.time < flightTime)
         {
             this.transform.position = iTween.PointOnPath(path, fraction);
             this.transform.LookAt(_target);
@@ -80,37 +78,17 @@ public class RandomCamera : MonoBehaviour
         }
         else if (this.godown == false)
         {
-            System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(cubes);
-            while (enumerator.MoveNext())
+            foreach (Transform cube in cubes)
             {
-                object cube = enumerator.Current;
-                if (!(cube is Transform))
-                {
-                    cube = RuntimeServices.Coerce(cube, typeof(Transform));
-                }
-                Transform cub = (Transform) cube;
-                cub.GetComponent<Rigidbody>().isKinematic = false;
-                UnityRuntimeServices.Update(enumerator, cub);
-                cub.GetComponent<Rigidbody>().WakeUp();
-                UnityRuntimeServices.Update(enumerator, cub);
-                cub.GetComponent<Rigidbody>().angularVelocity = (UnityEngine.Random.onUnitSphere * 1f);
-                UnityRuntimeServices.Update(enumerator, cub);
+                cube.GetComponent<Rigidbody>().isKinematic = false;
+                cube.GetComponent<Rigidbody>().WakeUp();
+                cube.GetComponent<Rigidbody>().angularVelocity = (UnityEngine.Random.onUnitSphere * 1f);
             }
-            System.Collections.IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(games);
-            while (enumerator2.MoveNext())
+            foreach (Transform game in games)
             {
-                object game = enumerator2.Current;
-                if (!(game is Transform))
-                {
-                    game = RuntimeServices.Coerce(game, typeof(Transform));
-                }
-                Transform gam = (Transform) game;
-                gam.GetComponent<Rigidbody>().isKinematic = false;
-                UnityRuntimeServices.Update(enumerator2, gam);
-                gam.GetComponent<Rigidbody>().WakeUp();
-                UnityRuntimeServices.Update(enumerator2, gam);
-                gam.GetComponent<Rigidbody>().angularVelocity = (UnityEngine.Random.onUnitSphere * 1f);
-                UnityRuntimeServices.Update(enumerator2, gam);
+                game.GetComponent<Rigidbody>().isKinematic = false;
+                game.GetComponent<Rigidbody>().WakeUp();
+                game.GetComponent<Rigidbody>().angularVelocity = (UnityEngine.Random.onUnitSphere * 1f);
             }
             this.godown = true;
         }
@@ -142,7 +120,7 @@ public class RandomCamera : MonoBehaviour
 
     public virtual Vector3 RandomPoint()
     {
-        if (!(Time.time >= time1))
+        if (Time.time < wanderTime)
         {
             float xx = UnityEngine.Random.Range(-0.5f, 0.5f);
             float yy = UnityEngine.Random.Range(1.18f, 1.78f);

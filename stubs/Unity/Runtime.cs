@@ -1,7 +1,6 @@
 // Stand-in for the script runtimes that ship with Unity: Boo.Lang.Runtime and UnityScript.Lang,
 // with only what the scripts call.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace Boo.Lang.Runtime
@@ -9,8 +8,6 @@ namespace Boo.Lang.Runtime
     public static class RuntimeServices
     {
         public static string op_Addition(string lhs, string rhs) { return lhs + rhs; }
-
-        public static object Coerce(object value, Type toType) { return toType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, toType); }
 
         public static bool EqualityOperator(object lhs, object rhs) { return Equals(lhs, rhs); }
     }
@@ -31,13 +28,5 @@ namespace UnityScript.Lang
     public static class UnityBuiltins
     {
         public static int parseInt(string value) { return int.Parse(value); }
-    }
-
-    public static class UnityRuntimeServices
-    {
-        public static IEnumerator GetEnumerator(object enumerable) { return ((IEnumerable)enumerable).GetEnumerator(); }
-
-        // Writes a changed value back into the collection; a reference type has nothing to write back.
-        public static void Update(IEnumerator enumerator, object newValue) { }
     }
 }
