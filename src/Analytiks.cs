@@ -28,39 +28,28 @@ public class Analytiks : MonoBehaviour
     public void Start()
     {
         separator = "/";
-        logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(Application.persistentDataPath, "/Logs");
+        logspath = Application.persistentDataPath + "/Logs";
 
         if (Application.platform == RuntimePlatform.OSXEditor)
         {
-            logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           Boo.Lang.Runtime.RuntimeServices.op_Addition(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "/Library/Application Support/quabeTix Games/"), 
-		           gameName), 
-		           "/Logs");
+            logspath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/" + gameName + "/Logs";
            if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
         }
 
         if (Application.platform == RuntimePlatform.OSXPlayer)
         {
-            logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           Boo.Lang.Runtime.RuntimeServices.op_Addition(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "/Library/Application Support/quabeTix Games/"), 
-		           gameName), 
-		           "/Logs");
+            logspath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/" + gameName + "/Logs";
            if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
         }
 
         if (Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		           System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library/Caches"), "/"), gameName), "/Logs");
+            logspath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library/Caches") + "/" + gameName + "/Logs";
            if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
         }
         if (Application.platform == RuntimePlatform.Android)
         {
-           logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(Application.persistentDataPath, "/Logs");
+           logspath = Application.persistentDataPath + "/Logs";
            if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
         }
 
@@ -68,17 +57,13 @@ public class Analytiks : MonoBehaviour
         {
             String dataPathPlus = Application.dataPath;
             dataPathPlus = dataPathPlus.Replace("/", "\\");
-            logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(dataPathPlus, "\\Logs");
+            logspath = dataPathPlus + "\\Logs";
             separator = "\\";
             System.IO.Directory.CreateDirectory(logspath);
         }
         if (Application.platform == RuntimePlatform.LinuxPlayer)
         {
-            logspath = Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		                Boo.Lang.Runtime.RuntimeServices.op_Addition(
-		                    Boo.Lang.Runtime.RuntimeServices.op_Addition(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "/Library/Application Support/quabeTix Games/"), 
-                            gameName), 
-                        "/Logs");
+            logspath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "/Library/Application Support/quabeTix Games/" + gameName + "/Logs";
            if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }
         }
         if (!System.IO.Directory.Exists(logspath)) { System.IO.Directory.CreateDirectory(logspath); }

@@ -7,8 +7,6 @@ namespace Boo.Lang.Runtime
 {
     public static class RuntimeServices
     {
-        public static string op_Addition(string lhs, string rhs) { return lhs + rhs; }
-
         public static bool EqualityOperator(object lhs, object rhs) { return Equals(lhs, rhs); }
     }
 }
