@@ -45,6 +45,7 @@ public class GameTests
     private static void StartServer()
     {
         int port = FreePort();
+        lock (GameServer.posts) { GameServer.posts.Clear(); }
         GameServer.Start(port);
         HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
     }
@@ -189,7 +190,7 @@ public class GameTests
         new GameObject().AddComponent<SongPlayer>();
         new GameObject().AddComponent<Analytiks>();
         StartLanguages();
-        StepUntil(() => LanguageManager.allDone && File.Exists(Path.Combine(home, "Songs/songs.txt")));
+        StepUntil(() => LanguageManager.allDone && File.Exists(Path.Combine(home, "Songs/songs.txt")) && GameServer.posts.Count >= 3);
         Assert.Equal(12, Directory.GetFiles(Path.Combine(home, "Languages")).Length);
         Assert.True(Directory.Exists(Path.Combine(home, "Logs")));
     }
