@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.IO;
-using Boo.Lang.Runtime;
 using UnityScript.Lang;
 
 [Serializable]
@@ -88,9 +87,9 @@ public class SongPlayer : MonoBehaviour
         }
         if (Application.platform == RuntimePlatform.WindowsPlayer)
         {
-            string songspath = (Application.dataPath);
-            songspath = songspath.Replace("/", "\\");
-            this.songspath = songspath + "\\Songs";
+            string datapath = (Application.dataPath);
+            datapath = datapath.Replace("/", "\\");
+            this.songspath = datapath + "\\Songs";
             this.separator = "\\";
             Directory.CreateDirectory(this.songspath);
             File.SetAttributes(this.songspath, File.GetAttributes(this.songspath) | FileAttributes.Hidden);
@@ -122,7 +121,7 @@ public class SongPlayer : MonoBehaviour
         {
             yield return null;
         }
-        if ((this.status == "failed") || !((Time.time - starttime) < (10 * Time.timeScale)))
+        if ((this.status == "failed") || ((Time.time - starttime) >= (10 * Time.timeScale)))
         {
             this.offline = true;
         }
@@ -313,12 +312,12 @@ public class SongPlayer : MonoBehaviour
         yield break;
     }
 
-    public virtual bool played(System.Object songnumber)
+    public virtual bool played(System.Object song)
     {
         bool isplayed = false;
         for (int n = 0; n < this.playedSongs.length; n++)
         {
-            if (RuntimeServices.EqualityOperator(this.playedSongs[n], songnumber))
+            if (Equals(this.playedSongs[n], song))
             {
                 isplayed = true;
             }

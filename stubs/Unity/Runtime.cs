@@ -1,15 +1,5 @@
-// Stand-in for the script runtimes that ship with Unity: Boo.Lang.Runtime and UnityScript.Lang,
-// with only what the scripts call.
-using System;
+// Stand-in for UnityScript.Lang, the UnityScript runtime that ships with Unity, with only what the scripts call.
 using System.Collections.Generic;
-
-namespace Boo.Lang.Runtime
-{
-    public static class RuntimeServices
-    {
-        public static bool EqualityOperator(object lhs, object rhs) { return Equals(lhs, rhs); }
-    }
-}
 
 namespace UnityScript.Lang
 {
