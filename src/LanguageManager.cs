@@ -90,13 +90,13 @@ public class LanguageManager : MonoBehaviour
 					{
 						break;
 					}
-					string[] newlLangInfo = onlines[i].Split(new char[] { ',' });
+					string[] newLangInfo = onlines[i].Split(new char[] { ',' });
 					string[] langInfo = lines[i].Split(new char[] { ',' });
-					if (newlLangInfo.Length < 2 || !IsLangFileName(langInfo[0]))
+					if (newLangInfo.Length < 2 || !IsLangFileName(langInfo[0]))
 					{
 						continue;
 					}
-					int newVer = UnityScript.Lang.UnityBuiltins.parseInt(newlLangInfo[1]);
+					int newVer = UnityScript.Lang.UnityBuiltins.parseInt(newLangInfo[1]);
 					int oldVer;
 					if (langInfo.Length > 1)
 					{
@@ -204,7 +204,6 @@ public class LanguageManager : MonoBehaviour
 				parts[j] = new string(hindiChars);
 			}
 		}
-		originalText = String.Join(" ", parts);
-		return originalText;
+		return String.Join(" ", parts);
 	}
 }
